@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PanelDeactive : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    public void OnClose()
+    {
+        gameObject.SetActive(false);
+    }
+}
