@@ -42,7 +42,8 @@ public class MenuController : MonoBehaviour
     }
     public void SelectLevel()
     {
-
+        mainMenuPanel.SetActive(false);
+        levelSelectorPanel.SetActive(true);
     }
     public void LoadLevel(int level)
     {

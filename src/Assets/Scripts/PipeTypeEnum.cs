@@ -1,0 +1,8 @@
+public enum PipeTypeEnum
+{
+    TypeA,
+    TypeB,
+    TypeC,
+    TypeD,
+    TypeE
+}

@@ -1,0 +1,8 @@
+public enum StreamType
+{
+    Blue,
+    Red,
+    Green,
+    Yellow,
+    White
+}
