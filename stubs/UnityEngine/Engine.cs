@@ -27,7 +27,7 @@ namespace UnityEngine
         internal static bool building;
         private static List<Routine> routines = new List<Routine>();
         private static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        private static AsyncOperation pendingLoad;
+        internal static AsyncOperation pendingLoad;
         private static int frameCount;
 
         public static string sceneName { get; private set; }
@@ -57,8 +57,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             foreach (Component c in components.ToArray())
             {
-                MonoBehaviour b = c as MonoBehaviour;
-                if (!(b is null) && b.awoken && !b.started && b.enabled && b.gameObject.activeInHierarchy)
+                if (c is MonoBehaviour b && b.awoken && !b.started && b.enabled && b.gameObject.activeInHierarchy)
                 {
                     b.started = true;
                     Call(b, "Start");
@@ -66,8 +65,7 @@ namespace UnityEngine
             }
             foreach (Component c in components.ToArray())
             {
-                MonoBehaviour b = c as MonoBehaviour;
-                if (!(b is null) && b.started && b.enabled && b.gameObject.activeInHierarchy && !b.destroyed)
+                if (c is MonoBehaviour b && b.started && b.enabled && b.gameObject.activeInHierarchy && !b.destroyed)
                 {
                     Call(b, "Update");
                 }
@@ -100,18 +98,12 @@ namespace UnityEngine
             }
         }
 
-        internal static void RequestLoad(AsyncOperation load)
-        {
-            pendingLoad = load;
-        }
-
         internal static void Awaken()
         {
             if (building) return;
             foreach (Component c in components.ToArray())
             {
-                MonoBehaviour b = c as MonoBehaviour;
-                if (!(b is null) && !b.awoken && !b.destroyed && b.gameObject.activeInHierarchy)
+                if (c is MonoBehaviour b && !b.awoken && !b.destroyed && b.gameObject.activeInHierarchy)
                 {
                     b.awoken = true;
                     Call(b, "Awake");
@@ -394,7 +386,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             AsyncOperation load = new AsyncOperation { scene = sceneName, progress = 0.9f };
-            Engine.RequestLoad(load);
+            Engine.pendingLoad = load;
             return load;
         }
     }

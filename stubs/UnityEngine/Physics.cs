@@ -17,7 +17,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public float distance { get; internal set; }
 
         public static implicit operator bool(RaycastHit2D hit)
         {
@@ -46,7 +45,7 @@ namespace UnityEngine
                     && enter < nearestAt)
                 {
                     nearestAt = enter;
-                    nearest = new RaycastHit2D { collider = box, distance = enter * distance };
+                    nearest = new RaycastHit2D { collider = box };
                 }
             }
             return nearest;
