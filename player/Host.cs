@@ -225,6 +225,7 @@ public partial class Host
             PipeAbstract pipe = t.GetComponent<PipeAbstract>();
             int[] cell = CellOf(t);
             if (!t.gameObject.activeInHierarchy) continue;
+            if (t.GetComponent<RotateIconCtr>() != null) s.Append("rotate icon on " + cell[0] + " " + cell[1] + "\n");
             if (source != null) cells[source.x + 1, source.y + 1] = "(" + Water(t) + ")";
             if (pipe != null && cell[0] >= 0 && cell[0] < 5 && cell[1] >= 0 && cell[1] < 5 && (cells[cell[0] + 1, cell[1] + 1] == null || pipe.enabled))
             {
