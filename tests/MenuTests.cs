@@ -69,7 +69,13 @@ public class MenuTests : Play
         Assert.Equal("mute", ((Image)Get(Settings.Instance, "soundImage")).sprite.name);
         Assert.Contains("effect: none", host.Show());
 
+        // Each setting is kept on its own over a restart.
         Engine.LoadScene("Menu");
+        Assert.Contains("Sound: [mute]", host.Show());
+        Assert.Contains("music: menu playing", host.Show());
+        Run("tap Sound", "tap Music");
+        Engine.LoadScene("Menu");
+        Assert.Contains("Sound: [unmute]", host.Show());
         Assert.Contains("music: none", host.Show());
         Run("tap Music");
         Assert.Contains("music: menu playing", host.Show());

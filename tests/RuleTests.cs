@@ -113,6 +113,13 @@ public class RuleTests : Play
         Assert.Equal(total - 1, Amounts());
         Assert.Equal(".", Cell(one[0], one[1]));
         Assert.Equal(a, Cell(two[0], two[1]).Substring(1, 1));
+
+        // A fixed pipe stays: the pipe dropped on it goes back.
+        int fixedAt = Enumerable.Range(0, 25).First(i => Cell(i % 5, i / 5).EndsWith("*"));
+        string fixedPipe = Cell(fixedAt % 5, fixedAt / 5);
+        Run("drag " + b + " " + fixedAt % 5 + " " + fixedAt / 5, "wait 1");
+        Assert.Equal(fixedPipe, Cell(fixedAt % 5, fixedAt / 5));
+        Assert.Equal(total - 1, Amounts());
     }
 
     [Fact]

@@ -31,7 +31,11 @@ public class AdsManager : MonoBehaviour
     {
         if(!Advertisement.isInitialized)
         {
+#if UNITY_IOS
+            Advertisement.Initialize(unityAdIOS, false);
+#else
             Advertisement.Initialize(unityAdAndroid, false);
+#endif
         }
     }
 

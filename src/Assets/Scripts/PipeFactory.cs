@@ -280,7 +280,7 @@ public class PipeFactory : MonoBehaviour{
         float tmpY = (-currentSelectedPipe.transform.localPosition.y + 456f) / 228f;
         int x = Mathf.RoundToInt(tmpX);
         int y = Mathf.RoundToInt(tmpY);
-        if(y >= 5 || x >= 5 || x < 0 || y < 0) {
+        if(y >= 5 || x >= 5 || x < 0 || y < 0 || (matrixPipe[x, y] != null && matrixPipe[x, y].GetComponent<PipeAbstract>().IsStatic())) {
             DisposeCurrent();
         }
         else {

@@ -30,15 +30,21 @@ public class Settings : MonoBehaviour {
         if (PlayerPrefs.GetInt("Sound", 1) == 0)
         {
             isSFXEnabled = false;
-            isMusicEnabled = false;
 
             soundImage.sprite = muteSprite;
         }
         else
         {
             isSFXEnabled = true;
-            isMusicEnabled = true;
             soundImage.sprite = unMuteSprite;
+        }
+        if (PlayerPrefs.GetInt("Music", 1) == 0)
+        {
+            isMusicEnabled = false;
+        }
+        else
+        {
+            isMusicEnabled = true;
             isMusicPlayed = true;
             MenuController.Instance.PlayMusic();  //Play music on menu only.
         }

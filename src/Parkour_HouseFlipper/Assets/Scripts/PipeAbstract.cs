@@ -237,6 +237,10 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
         isStatic = true;
     }
 
+    public bool IsStatic() {
+        return isStatic;
+    }
+
     #region Raycast
 
     public void Raycast() {
