@@ -60,7 +60,7 @@ public class RuleTests : Play
             Dictionary<int, int> open = new Dictionary<int, int>();
             foreach (PipeAbstract p in solution.pipeObjs)
             {
-                int a = arms[(int)p.GetType()], turn = p.GetCurrentRotaion();
+                int a = arms[(int)p.GetType()], turn = p.GetCurrentRotation();
                 open[p.GetX() + 10 * p.GetY()] = ((a << turn) | (a >> (4 - turn))) & 15;
             }
             List<int> sources = solution.sourceObjs.Select(o => o.GetComponent<Source>()).Select(s => s.x + 10 * s.y).ToList();

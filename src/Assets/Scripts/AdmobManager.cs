@@ -75,7 +75,7 @@ public class AdsManager : MonoBehaviour
     {
     }
 
-    public void ShowIntersititalAd()
+    public void ShowInterstitialAd()
     {
     }
 

@@ -329,7 +329,7 @@ public class GameController : MonoBehaviour {
         }
     }
 
-    public void UseHine()
+    public void UseHint()
     {
         if(Tutorial.Instance != null)
         {

@@ -200,7 +200,7 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
 
     #endregion GetPipePosition
 
-    public int GetCurrentRotaion() {
+    public int GetCurrentRotation() {
         return currentRotation;
     }
 

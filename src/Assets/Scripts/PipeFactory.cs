@@ -88,7 +88,7 @@ public class PipeFactory : MonoBehaviour{
             fixedPipesIndex.Add(rd);
             int x = pipes[rd].GetX();
             int y = pipes[rd].GetY();
-            GameObject tmp = MakePipe(pipes[rd].GetType(), x, y, pipes[rd].GetCurrentRotaion());
+            GameObject tmp = MakePipe(pipes[rd].GetType(), x, y, pipes[rd].GetCurrentRotation());
             tmp.active = true;
             matrixPipe[x, y] = tmp;
 

@@ -202,7 +202,7 @@ public class LevelGenerator : MonoBehaviour
                 pb = sb.matrixPipe[x, y];
                 if (!pa.isNull && !pb.isNull)
                 {
-                    if (pa.GetType() == PipeTypeEnum.TypeA && pb.GetType() == PipeTypeEnum.TypeA && pa.GetCurrentRotaion() != pb.GetCurrentRotaion())
+                    if (pa.GetType() == PipeTypeEnum.TypeA && pb.GetType() == PipeTypeEnum.TypeA && pa.GetCurrentRotation() != pb.GetCurrentRotation())
                     {
                         Point point1 = new Point(pb.GetX(), pb.GetY());
                         finalSolution.matrixPipe[x, y] = MakePipe(PipeTypeEnum.TypeD, point1, 0, pa.GetStreamType(), pb.GetStreamType());
