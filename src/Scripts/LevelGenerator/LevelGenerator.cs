@@ -32,7 +32,7 @@ public class LevelGenerator : MonoBehaviour
 
     public void Prepare(int totalSource, int totalPoint, int maxTurn, int maxStep, int maxIntersection, int totalFixedPipe, LevelConfig levelInfo)
     {
-        StartCoroutine(Merging2(totalSource, totalPoint, maxTurn, maxStep, maxIntersection, totalFixedPipe,levelInfo));     
+        StartCoroutine(Generate(totalSource, totalPoint, maxTurn, maxStep, maxIntersection, totalFixedPipe,levelInfo));     
     }
 
     private void InitLevel(LevelConfig levelInfo)
@@ -44,7 +44,7 @@ public class LevelGenerator : MonoBehaviour
         GameController.Instance.InitTutorial(solution);
     }
 
-    private IEnumerator Merging2(int totalSource, int totalPoint, int maxTurn, int maxStep, int maxIntersection, int totalFixedPipe, LevelConfig levelInfo)
+    private IEnumerator Generate(int totalSource, int totalPoint, int maxTurn, int maxStep, int maxIntersection, int totalFixedPipe, LevelConfig levelInfo)
     {
         List<Point> allSources = new List<Point>();
         int totalColor = totalSource;
@@ -534,90 +534,90 @@ public class LevelGenerator : MonoBehaviour
         {
             for (int j = 0; j < 5; j++)
             {
-                Point p2 = map.matrixPoint[j, i];
-                if (p2.value == 1)
+                Point point = map.matrixPoint[j, i];
+                if (point.value == 1)
                 {
 
-                    if (p2.connectedPoints.Count == 2)
+                    if (point.connectedPoints.Count == 2)
                     {
 
-                        Point a = p2.connectedPoints[0];
-                        Point b = p2.connectedPoints[1];
-                        if (!IsATurn(a, b, p2))
+                        Point a = point.connectedPoints[0];
+                        Point b = point.connectedPoints[1];
+                        if (!IsATurn(a, b, point))
                         {
                             if (a.x == b.x)
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeA, p2, 1, map.type)), p2.x, p2.y);
+                                solution.Add((MakePipe(PipeTypeEnum.TypeA, point, 1, map.type)), point.x, point.y);
                             }
                             else
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeA, p2, 0, map.type)), p2.x, p2.y);
+                                solution.Add((MakePipe(PipeTypeEnum.TypeA, point, 0, map.type)), point.x, point.y);
                             }
                         }
                         else
                         {
 
-                            Point c = p2;
+                            Point c = point;
                             if ((c.x < b.x && c.y < a.y) || (c.x < a.x && c.y < b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, p2, 2, map.type)), p2.x, p2.y);
+                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 2, map.type)), point.x, point.y);
                             }
                             else if ((c.x > b.x && c.y < a.y) || (c.x > a.x && c.y < b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, p2, 3, map.type)), p2.x, p2.y);
+                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 3, map.type)), point.x, point.y);
                             }
                             else if ((c.x < b.x && c.y > a.y) || (c.x < a.x && c.y > b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, p2, 1, map.type)), p2.x, p2.y);
+                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 1, map.type)), point.x, point.y);
                             }
                             else if ((c.x > b.x && c.y > a.y) || (c.x > a.x && c.y > b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, p2, 0, map.type)), p2.x, p2.y);
+                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 0, map.type)), point.x, point.y);
                             }
                         }
                     }
-                    else if (p2.connectedPoints.Count == 3)
+                    else if (point.connectedPoints.Count == 3)
                     {
-                        Point p3 = null;
-                        Point p4 = null;
-                        Point p5 = null;
-                        Point p6 = null;
-                        if (p2.connectedPoints.Contains(p2.leftPoint))
+                        Point up = null;
+                        Point below = null;
+                        Point left = null;
+                        Point right = null;
+                        if (point.connectedPoints.Contains(point.leftPoint))
                         {
-                            p5 = p2.leftPoint;
+                            left = point.leftPoint;
                         }
-                        if (p2.connectedPoints.Contains(p2.rightPoint))
+                        if (point.connectedPoints.Contains(point.rightPoint))
                         {
-                            p6 = p2.rightPoint;
+                            right = point.rightPoint;
                         }
-                        if (p2.connectedPoints.Contains(p2.upPoint))
+                        if (point.connectedPoints.Contains(point.upPoint))
                         {
-                            p3 = p2.upPoint;
+                            up = point.upPoint;
                         }
-                        if (p2.connectedPoints.Contains(p2.belowPoint))
+                        if (point.connectedPoints.Contains(point.belowPoint))
                         {
-                            p4 = p2.belowPoint;
+                            below = point.belowPoint;
                         }
-                        if (p5 == null)
+                        if (left == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, p2, 1, map.type)), p2.x, p2.y);
+                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 1, map.type)), point.x, point.y);
                         }
-                        else if (p6 == null)
+                        else if (right == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, p2, 3, map.type)), p2.x, p2.y);
+                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 3, map.type)), point.x, point.y);
                         }
-                        else if (p3 == null)
+                        else if (up == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, p2, 2, map.type)), p2.x, p2.y);
+                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 2, map.type)), point.x, point.y);
                         }
-                        else if (p4 == null)
+                        else if (below == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, p2, 0, map.type)), p2.x, p2.y);
+                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 0, map.type)), point.x, point.y);
                         }
                     }
-                    else if (p2.connectedPoints.Count == 4)
+                    else if (point.connectedPoints.Count == 4)
                     {
-                        solution.Add((MakePipe(PipeTypeEnum.TypeE, p2, 0, map.type)), p2.x, p2.y);
+                        solution.Add((MakePipe(PipeTypeEnum.TypeE, point, 0, map.type)), point.x, point.y);
                     }
                 }
 
@@ -687,11 +687,11 @@ public class LevelGenerator : MonoBehaviour
         for(int i = 0; i < listMap.Count; i++)
         {
             Map map = listMap[i];
-            int dodai = map.totalStep + map.totalTurn + map.totalIntersection;
-            if (dodai < minScore)
+            int score = map.totalStep + map.totalTurn + map.totalIntersection;
+            if (score < minScore)
             {
                 finalMap = map;
-                minScore = dodai;
+                minScore = score;
             }
         }
         return finalMap;
