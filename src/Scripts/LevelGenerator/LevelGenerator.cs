@@ -37,7 +37,7 @@ public class LevelGenerator : MonoBehaviour
 
     private void InitLevel(LevelConfig levelInfo)
     {
-        Solution solution = listSolution[(listSolution.Count - 1)];
+        Solution solution = listSolution[listSolution.Count - 1];
         solution.InitLevel();
         Debug.Log((solution == null) +" NULL "+ listSolution.Count);
         PipeFactory.Instance.SetSolution(solution, levelInfo);
@@ -58,7 +58,6 @@ public class LevelGenerator : MonoBehaviour
         var totalPointForSources = new int[4];
         float sourceLeft = totalSource;
         float pointLeft = totalPoint;
-        float last = 0;
 
         for (int i = 0; i < totalSource; i++)
         {
@@ -196,16 +195,13 @@ public class LevelGenerator : MonoBehaviour
         {
             for (int x = 0; x < 5; x++)
             {
-                PipeAbstract pa = null;
-                PipeAbstract pb = null;
-                pa = sa.matrixPipe[x, y];
-                pb = sb.matrixPipe[x, y];
+                PipeAbstract pa = sa.matrixPipe[x, y];
+                PipeAbstract pb = sb.matrixPipe[x, y];
                 if (!pa.isNull && !pb.isNull)
                 {
                     if (pa.GetType() == PipeTypeEnum.TypeA && pb.GetType() == PipeTypeEnum.TypeA && pa.GetCurrentRotation() != pb.GetCurrentRotation())
                     {
-                        Point point1 = new Point(pb.GetX(), pb.GetY());
-                        finalSolution.matrixPipe[x, y] = MakePipe(PipeTypeEnum.TypeD, point1, 0, pa.GetStreamType(), pb.GetStreamType());
+                        finalSolution.matrixPipe[x, y] = MakePipe(PipeTypeEnum.TypeD, new Point(pb.GetX(), pb.GetY()), 0, pa.GetStreamType(), pb.GetStreamType());
                         intersectionCount++;
                         continue;
                     }
@@ -268,7 +264,6 @@ public class LevelGenerator : MonoBehaviour
 
     private Map MakeLevel(int totalPoint, int maximumTurn, int maximumStep, int maximumIntersection, StreamType type, List<Point> otherSources, int maxAttempt)
     {
-        Map finalMap = null;
         List<Point> sourcePoints = new List<Point>();
         for (int i = 0; i < totalPoint; i++)
         {
@@ -299,8 +294,7 @@ public class LevelGenerator : MonoBehaviour
                 break;
             }
         }
-        finalMap = GetBestMap(listMap);
-        return finalMap;
+        return GetBestMap(listMap);
     }                
 
     private bool CheckCondition(Map map, int maximumStep, int maximumTurn, int maximumIntersection)
@@ -524,7 +518,7 @@ public class LevelGenerator : MonoBehaviour
 
     }
 
-    private Solution InitSolution(LevelGenerator.Map map)
+    private Solution InitSolution(Map map)
     {
         Solution solution = new Solution();
         List<Point> sources = map.sourcePoints;
@@ -547,11 +541,11 @@ public class LevelGenerator : MonoBehaviour
                         {
                             if (a.x == b.x)
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeA, point, 1, map.type)), point.x, point.y);
+                                solution.Add(MakePipe(PipeTypeEnum.TypeA, point, 1, map.type), point.x, point.y);
                             }
                             else
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeA, point, 0, map.type)), point.x, point.y);
+                                solution.Add(MakePipe(PipeTypeEnum.TypeA, point, 0, map.type), point.x, point.y);
                             }
                         }
                         else
@@ -560,19 +554,19 @@ public class LevelGenerator : MonoBehaviour
                             Point c = point;
                             if ((c.x < b.x && c.y < a.y) || (c.x < a.x && c.y < b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 2, map.type)), point.x, point.y);
+                                solution.Add(MakePipe(PipeTypeEnum.TypeC, point, 2, map.type), point.x, point.y);
                             }
                             else if ((c.x > b.x && c.y < a.y) || (c.x > a.x && c.y < b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 3, map.type)), point.x, point.y);
+                                solution.Add(MakePipe(PipeTypeEnum.TypeC, point, 3, map.type), point.x, point.y);
                             }
                             else if ((c.x < b.x && c.y > a.y) || (c.x < a.x && c.y > b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 1, map.type)), point.x, point.y);
+                                solution.Add(MakePipe(PipeTypeEnum.TypeC, point, 1, map.type), point.x, point.y);
                             }
                             else if ((c.x > b.x && c.y > a.y) || (c.x > a.x && c.y > b.y))
                             {
-                                solution.Add((MakePipe(PipeTypeEnum.TypeC, point, 0, map.type)), point.x, point.y);
+                                solution.Add(MakePipe(PipeTypeEnum.TypeC, point, 0, map.type), point.x, point.y);
                             }
                         }
                     }
@@ -600,24 +594,24 @@ public class LevelGenerator : MonoBehaviour
                         }
                         if (left == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 1, map.type)), point.x, point.y);
+                            solution.Add(MakePipe(PipeTypeEnum.TypeB, point, 1, map.type), point.x, point.y);
                         }
                         else if (right == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 3, map.type)), point.x, point.y);
+                            solution.Add(MakePipe(PipeTypeEnum.TypeB, point, 3, map.type), point.x, point.y);
                         }
                         else if (up == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 2, map.type)), point.x, point.y);
+                            solution.Add(MakePipe(PipeTypeEnum.TypeB, point, 2, map.type), point.x, point.y);
                         }
                         else if (below == null)
                         {
-                            solution.Add((MakePipe(PipeTypeEnum.TypeB, point, 0, map.type)), point.x, point.y);
+                            solution.Add(MakePipe(PipeTypeEnum.TypeB, point, 0, map.type), point.x, point.y);
                         }
                     }
                     else if (point.connectedPoints.Count == 4)
                     {
-                        solution.Add((MakePipe(PipeTypeEnum.TypeE, point, 0, map.type)), point.x, point.y);
+                        solution.Add(MakePipe(PipeTypeEnum.TypeE, point, 0, map.type), point.x, point.y);
                     }
                 }
 
