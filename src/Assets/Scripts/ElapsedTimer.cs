@@ -53,7 +53,6 @@ public class ElapsedTimer : MonoBehaviour{
 
     IEnumerator Counter()
     {
-        WaitForSeconds wait = new WaitForSeconds(1f);
         Vector3 vel = new Vector3 (0f, 0f);
         while (isRunning)
         {

@@ -246,7 +246,6 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
     public void Raycast() {
         Init();
         InitRaycast();
-        bool isFlowedIn = false;
         upLinkedPipe = null;
         downLinkedPipe = null;
         leftLinkedPipe = null;
@@ -265,7 +264,6 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
                     tmp = tmp.GetComponentInParent<PipeAbstract>().gameObject;
                 }
                 SetStreamUp(tmp);
-                isFlowedIn = true;
             }
         }
         if (ConnectorDown()) {
@@ -276,7 +274,6 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
                     tmp = tmp.GetComponentInParent<PipeAbstract>().gameObject;
                 }
                 SetStreamDown(tmp);
-                isFlowedIn = true;
             }
         }
         if (ConnectorLeft()) {
@@ -287,7 +284,6 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
                     tmp = tmp.GetComponentInParent<PipeAbstract>().gameObject;
                 }
                 SetStreamLeft(tmp);
-                isFlowedIn = true;
             }
         }
         if (ConnectorRight()) {
@@ -298,7 +294,6 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
                     tmp = tmp.GetComponentInParent<PipeAbstract>().gameObject;
                 }
                 SetStreamRight(tmp);
-                isFlowedIn = true;
             }
         }
     }
@@ -367,24 +362,19 @@ public abstract class PipeAbstract : MonoBehaviour, IPointerDownHandler, IPointe
     }
 
     public bool CheckForLeak() {
-        bool leaked = false;
         if(canConnectDown && downLinkedPipe == null) {
-            leaked = true;
             return true;
         }
         if (canConnectLeft && leftLinkedPipe == null) {
-            leaked = true;
             return true;
         }
         if (canConnectRight && rightLinkedPipe == null) {
-            leaked = true;
             return true;
         }
         if (canConnectUp && upLinkedPipe == null) {
-            leaked = true;
             return true;
         }
-        return leaked;
+        return false;
     }
 
     #region HandlePointerEvent
