@@ -16,14 +16,13 @@ public class LevelSelector : MonoBehaviour
 
     private void InitLevelButton()
     {
-        Transform parent = levelContainer;
-        int level = parent.GetChildCount();
-        for (int i = 0; i < level; i++)
+        int totalLevel = levelContainer.GetChildCount();
+        for (int i = 0; i < totalLevel; i++)
         {
 
-            parent.GetChild(i).GetComponent<Level>().Init();
-            parent.GetChild(i).GetComponent<Level>().SetLevel(i);
-            parent.GetChild(i).GetComponent<Level>().SetStar(PlayerPrefs.GetInt("Level" + i + "TotalStar", 0));
+            levelContainer.GetChild(i).GetComponent<Level>().Init();
+            levelContainer.GetChild(i).GetComponent<Level>().SetLevel(i);
+            levelContainer.GetChild(i).GetComponent<Level>().SetStar(PlayerPrefs.GetInt("Level" + i + "TotalStar", 0));
         }
     }
 

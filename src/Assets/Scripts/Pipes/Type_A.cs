@@ -129,7 +129,7 @@ public class PipeTypeA : PipeAbstract
             {
                 p.InitWater(type, this.gameObject);
             }
-            else if (source != null && source != null)
+            else if (source != null)
             {
                 if (streamType != source.type)
                 {              
