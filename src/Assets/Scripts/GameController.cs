@@ -116,9 +116,9 @@ public class GameController : MonoBehaviour {
 
         ElapsedTimer.Instance.StopTimer();
 
-        int currentMin = PlayerPrefs.GetInt("Level" + PlayerPrefs.GetInt("CurrentLevel", 0) + "TotalStar", 0);
+        int savedStar = PlayerPrefs.GetInt("Level" + PlayerPrefs.GetInt("CurrentLevel", 0) + "TotalStar", 0);
 
-        if(currentMin < totalStar)
+        if(savedStar < totalStar)
         {
             PlayerPrefs.SetInt("Level" + PlayerPrefs.GetInt("CurrentLevel", 0) + "TotalStar", totalStar);
         }
